@@ -1,0 +1,17 @@
+namespace CnCMissionNameChecker {
+    using System;
+    using System.Windows.Forms;
+
+    internal static class Program {
+        /// <summary>
+        /// The main entry point for the application.
+        /// </summary>
+        [STAThread]
+        private static void Main() {
+            // Visual styles and text rendering must be set before the first form is created.
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+            Application.Run(new Gui());
+        }
+    }
+}
