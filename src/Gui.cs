@@ -26,6 +26,10 @@ namespace CnCMissionNameChecker {
         private NamesList nameslistini;
         private bool loading;
         private bool building;
+        /// <summary>
+        /// Held by every rebuild and check thread, as they share housesShown and nameslistini.
+        /// </summary>
+        private object threadLock = new object();
 
         /// <summary>
         /// Display labels indexed by house number 0..4; the order must match the side switch in
@@ -234,7 +238,7 @@ namespace CnCMissionNameChecker {
         /// </summary>
         private void doRebuildHousesList() {
             // The rebuild runs off the UI thread; every control write in it goes through Invoke.
-            ThreadStart housesChangedStart = new ThreadStart(this.rebuildHousesList);
+            ThreadStart housesChangedStart = delegate { lock (this.threadLock) { this.rebuildHousesList(); } };
             Thread housesChangedThread = new Thread(housesChangedStart);
             housesChangedThread.SetApartmentState(ApartmentState.STA);
             housesChangedThread.Start();
@@ -334,7 +338,7 @@ namespace CnCMissionNameChecker {
         /// start on separate thread to avoid slowness
         /// </summary>
         private void doCheckMission() {
-            ThreadStart housesChangedStart = new ThreadStart(this.checkMission);
+            ThreadStart housesChangedStart = delegate { lock (this.threadLock) { this.checkMission(); } };
             Thread housesChangedThread = new Thread(housesChangedStart);
             housesChangedThread.SetApartmentState(ApartmentState.STA);
             housesChangedThread.Start();

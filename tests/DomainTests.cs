@@ -24,5 +24,15 @@ namespace CnCMissionNameChecker.Tests {
             Assert.Equal("SCM07EE", names.GenerateName(4, 7, 0, 4, false));
             Assert.Equal("SCJ05", names.GenerateName(3, 5, 2, 4, true));
         }
+
+        [Fact]
+        public void CheckMissionFindsClashOfNameNotInList() {
+            // Only the EA names are built, so SCG100EC.ini is not in the list; SCG200EA.ini is, with
+            // the same ID.
+            NamesList names = new NamesList(true, false, new List<int> { 0 });
+
+            Assert.Contains("Conflicts for SCG100EC.ini: SCG200EA.ini", names.checkMission(0, 100, true));
+            Assert.Contains("safely usable up to \"SCG100EB.ini\".\nFilenames conflicting with \"SCG100EC.ini\":\nSCG200EA.ini", names.checkMission(0, 100, false));
+        }
     }
 }

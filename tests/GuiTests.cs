@@ -106,5 +106,21 @@ namespace CnCMissionNameChecker.Tests {
             this.Include("chkIncludeMul", false, 0);
             this.PumpUntil(() => this.Label("lblFeedbackGenerate") == "No houses included.");
         }
+
+        [Fact]
+        public void IncludeBoxesTickedQuicklyRebuildInTurn() {
+            Label generate = this.Find<Label>("lblFeedbackGenerate");
+            int rebuilds = 0;
+            generate.TextChanged += (sender, e) => rebuilds += generate.Text == "Generating IDs... done." ? 1 : 0;
+
+            // No events are pumped in between, so both rebuilds and the check run at once.
+            this.Find<CheckBox>("chkIncludeCiv").Checked = true;
+            this.Find<CheckBox>("chkIncludeJP").Checked = false;
+            this.Find<ListBox>("lstMissionNumbers").SelectedIndex = 200;
+            this.PumpUntil(() => rebuilds == 2 && this.Label("lblFeedbackCheck") == "Checking IDs... done.");
+
+            Assert.Equal(new[] { "G - Goodguy", "B - Badguy", "C - Civilian", "M - Multi" }, this.Find<ComboBox>("cmbHouse").Items.Cast<string>());
+            Assert.Contains("Conflicts for SCG200EA.ini: SCG100EC.ini", this.Result());
+        }
     }
 }

@@ -101,10 +101,10 @@ namespace CnCMissionNameChecker.domain {
                 // marks the last name before it that is clear.
                 if (conflictList.Count == 0) {
                     // no conflict found, all ok up to this name
-                    lastOkSuggestion = suggestionIndex;
+                    lastOkSuggestion = i;
                 } else {
                     // first conflict found, stop checking further
-                    firstConflictingSuggestion = suggestionIndex;
+                    firstConflictingSuggestion = i;
                     firstConflictList = conflictList;
 
                     if (!showFullConflictList) {
@@ -143,9 +143,9 @@ namespace CnCMissionNameChecker.domain {
                         sb.Append("\":\n");
                     } else {
                         sb.Append("Partial success.\nThis number is safely usable up to \"");
-                        sb.Append(this.filenames[lastOkSuggestion]);
+                        sb.Append(suggestedFiles[lastOkSuggestion]);
                         sb.Append("\".\nFilenames conflicting with \"");
-                        sb.Append(this.filenames[firstConflictingSuggestion]);
+                        sb.Append(suggestedFiles[firstConflictingSuggestion]);
                         sb.Append("\":\n");
                     }
 
