@@ -113,7 +113,7 @@ namespace CnCMissionNameChecker.Tests {
             int rebuilds = 0;
             generate.TextChanged += (sender, e) => rebuilds += generate.Text == "Generating IDs... done." ? 1 : 0;
 
-            // No events are pumped in between, so both rebuilds and the check run at once.
+            // No events are pumped in between, so both rebuilds and the check start at once.
             this.Find<CheckBox>("chkIncludeCiv").Checked = true;
             this.Find<CheckBox>("chkIncludeJP").Checked = false;
             this.Find<ListBox>("lstMissionNumbers").SelectedIndex = 200;
