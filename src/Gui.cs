@@ -338,10 +338,10 @@ namespace CnCMissionNameChecker {
         /// start on separate thread to avoid slowness
         /// </summary>
         private void doCheckMission() {
-            ThreadStart housesChangedStart = delegate { lock (this.threadLock) { this.checkMission(); } };
-            Thread housesChangedThread = new Thread(housesChangedStart);
-            housesChangedThread.SetApartmentState(ApartmentState.STA);
-            housesChangedThread.Start();
+            ThreadStart checkMissionStart = delegate { lock (this.threadLock) { this.checkMission(); } };
+            Thread checkMissionThread = new Thread(checkMissionStart);
+            checkMissionThread.SetApartmentState(ApartmentState.STA);
+            checkMissionThread.Start();
         }
 
         /// <summary>
