@@ -42,8 +42,7 @@ namespace CnCMissionNameChecker {
         /// </summary>
         private List<int> housesShown = new List<int>(new int[] { 0, 1, 3 });
 
-        public Gui()
-            : base() {
+        public Gui() {
             this.InitializeComponent();
 
             // Rebuild and check exit early while loading is true, so the list setup below raises
@@ -291,7 +290,7 @@ namespace CnCMissionNameChecker {
             }
 
             // generate the namelist
-            nameslistini = new CnCMissionNameChecker.domain.NamesList(false, false, housesShown);
+            nameslistini = new NamesList(false, false, housesShown);
 
             // generate the list entries
             List<string> listboxhouses = new List<string>();
