@@ -296,8 +296,8 @@ namespace CnCMissionNameChecker {
             List<string> listboxhouses = new List<string>();
             // Combo labels follow housesShown order so combo index and housesShown index stay
             // aligned.
-            foreach (int akey in this.housesShown) {
-                listboxhouses.Add(houses[akey]);
+            foreach (int houseNumber in this.housesShown) {
+                listboxhouses.Add(houses[houseNumber]);
             }
 
             // signal an in-progress building, and fill the listbox with new names
