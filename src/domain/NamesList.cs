@@ -249,24 +249,24 @@ namespace CnCMissionNameChecker.domain {
             // Uppercased first so IDs ignore case; GenerateName output is already uppercase.
             name = name.ToUpper();
 
-            long pos = 0;
+            int pos = 0;
             uint id = 0;
             int len = name.Length;
 
             while (pos < len) {
-                uint temp = 0;
+                uint word = 0;
 
                 // Packs up to four characters into one word, first char lowest byte; past the end
                 // zero bytes shift in, so "AB" becomes 0x00004241.
                 for (int j = 0; j < 4; j++) {
-                    temp >>= 8;
+                    word >>= 8;
                     if (pos < len)
-                        temp += ((uint)name[(int)pos] << 24);
+                        word += ((uint)name[pos] << 24);
                     pos++;
                 }
 
                 // Rotate left by one and add the word, wrapping on overflow of uint.
-                id = ((id << 1) | (id >> 31)) + temp;
+                id = ((id << 1) | (id >> 31)) + word;
             }
 
             // result masked to 32 bits
