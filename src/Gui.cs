@@ -266,9 +266,6 @@ namespace CnCMissionNameChecker {
                 housesSelIndex = -1;
             }
 
-            // Read here but not used below; checkMission reads the selection again itself.
-            int missionSelIndex = (int)this.lstMissionNumbers.Invoke(new invoke_delegate_get_selected_index(getListSelectedIndex), new object[] { this.lstMissionNumbers });
-
             // generate list of included houses
             housesShown.Clear();
             // House numbers are added in ascending order, so combo position i shows
