@@ -52,7 +52,7 @@ namespace CnCMissionNameChecker {
 
             this.txtScanResult.Text = "";
 
-            // generate the ID list for the numbered 
+            // generate the list of mission numbers
             List<string> listboxmissionids = new List<string>();
             // Mission numbers 0..999 formatted at least two digits wide, so 5 shows as "05" and
             // 123 as "123"; list index equals mission number.
